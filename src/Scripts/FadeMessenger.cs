@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FadeMessenger : MonoBehaviour 
+{
+    public void SendGUIUpdate()
+    {
+        GameManager.instance.SwitchGUI();
+    }
+}
