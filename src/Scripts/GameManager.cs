@@ -89,7 +89,7 @@ public class GameManager : MonoBehaviour
     // Update is called once per frame
     void Update () 
 	{
-        Game_Score += (Game_Score_Target - Game_Score) / 10;
+        Game_Score += (Game_Score_Target - Game_Score + 9) / 10;
 
         Touch[] touches = Input.touches;
 
