@@ -52,7 +52,11 @@ public static class GameHost
         Panel("MENU", "MENU - difficulty: <difficulty> - high score: <highscore>\n<music_legal>");
         Panel("GAME", "score: <score> - combo: <combo>");
         Panel("GAMEOVER", "GAME OVER - score: <score> - high score: <highscore>");
-        Panel("SHOP", "SHOP");
+        GameObject shop = Panel("SHOP", "SHOP - coins_100: 0.99 - remove_ads: 2.99");
+        shop.AddComponent<Shop>();
+        Item(shop, "coins_100", true, 0.99f);
+        Item(shop, "remove_ads", false, 2.99f);
+        Manager.ShopCanvas = shop;
         Panel("SETTINGS", "SETTINGS");
         GameObject fade = Child(Manager.GameParent, "Fade");
         Manager.FadeAnim = fade.AddComponent<Animator>();
@@ -87,6 +91,14 @@ public static class GameHost
         panel.AddComponent<Text>().text = text;
         panel.AddComponent<TextUpdater>();
         return panel;
+    }
+
+    static void Item(GameObject shop, string itemID, bool consumable, float price)
+    {
+        ShopItem item = Child(shop, itemID).AddComponent<ShopItem>();
+        item.itemID = itemID;
+        item.consumable = consumable;
+        item.price = price;
     }
 
     static GameObject Child(GameObject parent, string name)
@@ -133,6 +145,11 @@ public static class GameHost
                 // What a button wired in the editor does: calls the GameManager's method with its int or string argument.
                 object[] arguments = words.Skip(2).Select(word => int.TryParse(word, out int number) ? number : (object)word).ToArray();
                 typeof(GameManager).GetMethod(words[1], arguments.Select(argument => argument.GetType()).ToArray()).Invoke(Manager, arguments);
+                Engine.Frame(FrameTime);
+                break;
+            case "buy":
+                // The buy button of the shop's item with that id.
+                Object.FindObjectsOfType<ShopItem>().First(item => item.itemID == words[1]).Purchase();
                 Engine.Frame(FrameTime);
                 break;
             default:

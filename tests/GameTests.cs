@@ -137,4 +137,17 @@ public class GameTests
         GameHost.Run("wait 2");
         Assert.Empty(Object.FindObjectsOfType<Arrow>());
     }
+
+    [Fact]
+    public void TheShopRegistersItsItems_AndEachPurchaseComesBackUnpaid()
+    {
+        GameHost.Run("tap");
+        Assert.Contains("SHOP", GameHost.Run("click OpenShop"));
+        StringWriter log = CaptureLog();
+        GameHost.Run("buy coins_100");
+        GameHost.Run("buy remove_ads");
+        Assert.Contains("Purchase of coins_100 failed: PaymentDeclined", log.ToString());
+        Assert.Contains("Purchase of remove_ads failed: PaymentDeclined", log.ToString());
+        Assert.Contains("MENU", GameHost.Run("click CloseShop"));
+    }
 }

@@ -14,11 +14,13 @@ public class Shop : MonoBehaviour, IStoreListener
 {
 
     ShopItem[] items;
+    ConfigurationBuilder builder;
+    IStoreController controller;
 
 
     void InitializePurchasing()
     {
-        ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
+        builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
 
         for (int i = 0; i < items.Length; i++)
         {
@@ -30,11 +32,19 @@ public class Shop : MonoBehaviour, IStoreListener
 
     public void PurchaseItem(string id)
     {
+        FindItem(id).OnPurchaseStart();
+        controller.InitiatePurchase(id);
     }
 
     // Called when item is registered in the store.
     public void RegisterItem(string id, ProductType type)
     {
+        builder.AddProduct(id, type);
+    }
+
+    IShopItem FindItem(string id)
+    {
+        return System.Array.Find(items, item => item.itemID == id);
     }
 
 
@@ -42,6 +52,7 @@ public class Shop : MonoBehaviour, IStoreListener
     void Start()
     {
         items = GetComponentsInChildren<ShopItem>();
+        InitializePurchasing();
     }
 
     // Update is called once per frame
@@ -53,19 +64,24 @@ public class Shop : MonoBehaviour, IStoreListener
     public void
     OnInitialized(IStoreController controller, IExtensionProvider extensions)
     {
+        this.controller = controller;
     }
 
     public void OnInitializeFailed(InitializationFailureReason error)
     {
+        Debug.LogError("Store failed to start: " + error);
     }
 
     public void OnPurchaseFailed(Product i, PurchaseFailureReason p)
     {
+        Debug.Log("Purchase of " + i.definition.id + " failed: " + p);
+        FindItem(i.definition.id).OnPurchaseFailed();
     }
 
     public PurchaseProcessingResult
     ProcessPurchase(PurchaseEventArgs e)
     {
+        FindItem(e.purchasedProduct.definition.id).OnPurchaseSuccessfull();
         return PurchaseProcessingResult.Complete;
     }
 }
