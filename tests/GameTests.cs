@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -149,5 +150,19 @@ public class GameTests
         Assert.Contains("Purchase of coins_100 failed: PaymentDeclined", log.ToString());
         Assert.Contains("Purchase of remove_ads failed: PaymentDeclined", log.ToString());
         Assert.Contains("MENU", GameHost.Run("click CloseShop"));
+    }
+
+    [Fact]
+    public void StraightSwipesRaiseTheirOwnDirection_AndAMoveOfOnePixelNone()
+    {
+        List<MiniGestureRecognizer.SwipeDirection> swipes = new List<MiniGestureRecognizer.SwipeDirection>();
+        System.Action<MiniGestureRecognizer.SwipeDirection> record = swipes.Add;
+        MiniGestureRecognizer.Swipe += record;
+        foreach (string direction in new[] { "up", "down", "left", "right" })
+            GameHost.Run("swipe " + direction);
+        GameHost.Swipe(new Vector2(0, 1));
+        GameHost.Swipe(new Vector2(-1, 0));
+        MiniGestureRecognizer.Swipe -= record;
+        Assert.Equal(new[] { MiniGestureRecognizer.SwipeDirection.Up, MiniGestureRecognizer.SwipeDirection.Down, MiniGestureRecognizer.SwipeDirection.Left, MiniGestureRecognizer.SwipeDirection.Right }, swipes);
     }
 }

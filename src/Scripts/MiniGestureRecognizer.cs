@@ -59,7 +59,7 @@ public class MiniGestureRecognizer : MonoBehaviour
 				if(distance > 1)
 				{
 					// Up
-					if(angle > 315 && angle < 360 || angle > 0 && angle <= 45)
+					if(angle > 315 && angle < 360 || angle >= 0 && angle <= 45)
 						Swipe(SwipeDirection.Up);
 
                     // Right
