@@ -95,10 +95,15 @@ public class GameTests
         Assert.Equal(new Color(1, 0.25f, 0.25f, 1), ColorOf(wrong));
 
         SwipeAs(ArrowAt(-2.8f));
+        // The first hit of a combo scores nothing; the next one, almost on the bar, scores nearly 100.
+        SwipeAs(ArrowAt(-2.95f));
         Arrow missed = Lowest();
         while (!missed.outro)
             Engine.Frame(GameHost.FrameTime);
-        Assert.Contains("combo: 0", GameHost.Run("wait 0"));
+        string screen = GameHost.Run("wait 0");
+        Assert.Contains("combo: 0", screen);
+        int score = int.Parse(screen.Split("score: ")[1].Split(' ')[0]);
+        Assert.InRange(score, 95, 100);
     }
 
     [Fact]

@@ -166,7 +166,7 @@ public class GameManager : MonoBehaviour
                     {
                         if (Game_CurrentArrows[0].twin.GetDirection() == obj)
                         {
-                            float acc2 = Mathf.InverseLerp(0, barDist, barDiff);
+                            float acc2 = Mathf.InverseLerp(barDist, 0, barDiff);
                             Game_Score_Target += (int)Mathf.Floor(Game_Combo * acc2 * 100);
                             Game_Combo += 1;
                             PalAnim.SetTrigger(obj.ToString());
@@ -182,7 +182,7 @@ public class GameManager : MonoBehaviour
                     }
                     if (Game_CurrentArrows[0].GetDirection() == obj)
                     {
-                        float acc= Mathf.InverseLerp(0, barDist, barDiff);
+                        float acc= Mathf.InverseLerp(barDist, 0, barDiff);
                         Game_Score_Target += (int)Mathf.Floor(Game_Combo * acc * 100);
                         Game_Combo += 1;
                         PalAnim.SetTrigger(obj.ToString());
