@@ -151,7 +151,7 @@ public class GameManager : MonoBehaviour
 
         UpdateAllTexts(GameParent);
     }
-    private void MiniGestureRecognizer_Swipe(MiniGestureRecognizer.SwipeDirection obj)
+    private void MiniGestureRecognizer_Swipe(MiniGestureRecognizer.SwipeDirection direction)
     {
         if(state == GameState.GAME)
             if (Game_CurrentArrows.Count > 0)
@@ -164,12 +164,12 @@ public class GameManager : MonoBehaviour
                 {
                     if (Game_CurrentArrows[0].twin != null)
                     {
-                        if (Game_CurrentArrows[0].twin.GetDirection() == obj)
+                        if (Game_CurrentArrows[0].twin.GetDirection() == direction)
                         {
                             float acc2 = Mathf.InverseLerp(barDist, 0, barDiff);
                             Game_Score_Target += (int)Mathf.Floor(Game_Combo * acc2 * 100);
                             Game_Combo += 1;
-                            PalAnim.SetTrigger(obj.ToString());
+                            PalAnim.SetTrigger(direction.ToString());
                             reset_triggers = true;
                             Game_CurrentArrows[0].twin.SetColor(new Color(0.25f, 1, 0.25f, 1));
                             Game_CurrentArrows[0].twin.StartOutro();
@@ -180,12 +180,12 @@ public class GameManager : MonoBehaviour
                             hit = true;
                         }
                     }
-                    if (Game_CurrentArrows[0].GetDirection() == obj)
+                    if (Game_CurrentArrows[0].GetDirection() == direction)
                     {
                         float acc= Mathf.InverseLerp(barDist, 0, barDiff);
                         Game_Score_Target += (int)Mathf.Floor(Game_Combo * acc * 100);
                         Game_Combo += 1;
-                        PalAnim.SetTrigger(obj.ToString());
+                        PalAnim.SetTrigger(direction.ToString());
                         reset_triggers = true;
                         Game_CurrentArrows[0].SetColor(new Color(0.25f, 1, 0.25f, 1));
                         Game_CurrentArrows[0].StartOutro();
