@@ -72,10 +72,10 @@ public class Shop : MonoBehaviour, IStoreListener
         Debug.LogError("Store failed to start: " + error);
     }
 
-    public void OnPurchaseFailed(Product i, PurchaseFailureReason p)
+    public void OnPurchaseFailed(Product product, PurchaseFailureReason reason)
     {
-        Debug.Log("Purchase of " + i.definition.id + " failed: " + p);
-        FindItem(i.definition.id).OnPurchaseFailed();
+        Debug.Log("Purchase of " + product.definition.id + " failed: " + reason);
+        FindItem(product.definition.id).OnPurchaseFailed();
     }
 
     public PurchaseProcessingResult
