@@ -359,7 +359,7 @@ public class GameManager : MonoBehaviour
         Game_difficulty = (GameDifficulty)((int)Game_difficulty+dir);
         if ((int)Game_difficulty < 0)
             Game_difficulty = GameDifficulty.EASY;
-        if ((int)Game_difficulty > 4)
+        if ((int)Game_difficulty > (int)GameDifficulty.ANOTHER)
             Game_difficulty = GameDifficulty.ANOTHER;
     }
 
