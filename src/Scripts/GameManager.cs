@@ -72,7 +72,7 @@ public class GameManager : MonoBehaviour
         state = GameState.SPLASH;
         Game_difficulty = GameDifficulty.EASY;
 
-        Background = (GameObject)Instantiate(partyScenes[selectedParty].Backgrounds[partyScenes[selectedParty].SelectedSkin]);
+        Background = Instantiate(partyScenes[selectedParty].Backgrounds[partyScenes[selectedParty].SelectedSkin]);
         
 
 
@@ -346,7 +346,7 @@ public class GameManager : MonoBehaviour
             selectedParty = partyScenes.Length - 1;
         
         Destroy(Background);
-        Background = (GameObject)Instantiate(partyScenes[selectedParty].Backgrounds[partyScenes[selectedParty].SelectedSkin]);
+        Background = Instantiate(partyScenes[selectedParty].Backgrounds[partyScenes[selectedParty].SelectedSkin]);
 
         Music.clip = partyScenes[selectedParty].Music[partyScenes[selectedParty].SelectedSkin];
         Music.loop = true;
@@ -389,7 +389,7 @@ public class GameManager : MonoBehaviour
 
     public Arrow SpawnArrow(Arrow parent, MiniGestureRecognizer.SwipeDirection direction)
 	{
-        GameObject go = (GameObject)Instantiate(ArrowPrefab);
+        GameObject go = Instantiate(ArrowPrefab);
         go.GetComponent<SpriteRenderer>().sprite = partyScenes[selectedParty].Arrow[partyScenes[selectedParty].SelectedSkin];
         go.transform.position = Music.transform.position;
         Arrow comp = go.GetComponent<Arrow>();
